@@ -99,8 +99,9 @@ namespace TaichiHome.Controls {
 				userControlTemp.Margin = new Thickness(StaticTools.listPositionOfTiles[componentIndex].left, StaticTools.listPositionOfTiles[componentIndex].top, StaticTools.listPositionOfTiles[componentIndex].right, StaticTools.listPositionOfTiles[componentIndex].bottom);
 			}
 
-			// The canvas width sets how far the scroll viewer can scroll.
-			mainWrapPanel.Width = horizationLength;
+			// The canvas runs to the right edge of the last column plus a gap; its width sets how
+			// far the scroll viewer can scroll.
+			mainWrapPanel.Width = leftControl + userControlTemp.Width + ((App)App.Current).HGap;
 
 			// Resets the running lengths so the next call starts from the left edge.
 			verticalLength = 0;

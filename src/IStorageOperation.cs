@@ -1,0 +1,7 @@
+namespace TaichiHome.Controls
+{
+    public interface IStorageOperation
+    {
+        void GetAvailableSize(ref AvailableSize size);
+    }
+}
