@@ -35,8 +35,7 @@ namespace TaichiHome {
 			AddTile(new Storage_QuickTool(new StorageOperation()), 400, 560);
 			AddTile(new SuperNote(), 400, 270);
 			secondRowControl.RootMainWindows = this;
-			secondRowControl.SetHeightOfScrollView(600 * StaticTools.PercentHeight);
-			secondRowControl.ArrangeLocationOfAllControls();
+			ArrangeTiles();
 
 			SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
 			SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
@@ -44,9 +43,17 @@ namespace TaichiHome {
 		}
 
 		private void AddTile(UserControl tile, double width, double height) {
-			tile.Width = width * StaticTools.PercentWidth;
-			tile.Height = height * StaticTools.PercentHeight;
+			tile.Tag = new Size(width, height);
 			secondRowControl.mainWrapPanel.Children.Add(tile);
+		}
+
+		private void ArrangeTiles() {
+			foreach(UserControl tile in secondRowControl.mainWrapPanel.Children) {
+				tile.Width = ((Size)tile.Tag).Width * StaticTools.PercentWidth;
+				tile.Height = ((Size)tile.Tag).Height * StaticTools.PercentHeight;
+			}
+			secondRowControl.SetHeightOfScrollView(600 * StaticTools.PercentHeight);
+			secondRowControl.ArrangeLocationOfAllControls();
 		}
 
 		public void SetClose() {
@@ -88,6 +95,7 @@ namespace TaichiHome {
 		private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e) {
 			Dispatcher.BeginInvoke((Action)(() => {
 				StaticTools.UpdateScale();
+				ArrangeTiles();
 				ResolutionChangeEvent?.Invoke();
 			}));
 		}
