@@ -131,8 +131,8 @@ namespace TaichiHome.Controls
 
             strStandByTime = GetStandByTime();
 
-            // This runs on every background pass, and each call replaces the watcher field with a
-            // new FileSystemWatcher without disposing the previous one.
+            // This runs on every background pass; each call disposes the previous watcher before
+            // it creates a new one.
             RegisterFileSystemWatcher();
 
             p4gResult.bIsP4GInstalled = isP4GInstalled;
@@ -244,6 +244,7 @@ namespace TaichiHome.Controls
                     {
                         isInstantOnInstalled = true;
                     }
+                    RK.Close();
                 }
             }
             catch (Exception)
@@ -499,9 +500,10 @@ namespace TaichiHome.Controls
         public void RegisterFileSystemWatcher()
         {
             string file_name = this._applicationDataFolderPath + @"\ASUS\InstantOn\InsOnWMIResult.ini";
-            // If the file does not exist yet, no watcher is created, and nothing reacts to it
-            // until the next background pass.
-            if (!System.IO.File.Exists(file_name)) return;
+            // If the file does not exist yet, or InstantOn is not installed, no watcher is created,
+            // and nothing reacts to the file until the next background pass.
+            if (!System.IO.File.Exists(file_name) || _DelayInstantON_OnChange == null) return;
+            UnRegisterFileSystemWatcher();
             watcher = new FileSystemWatcher();
             watcher.Path = this._applicationDataFolderPath + @"\ASUS\InstantOn";
             watcher.NotifyFilter = NotifyFilters.LastWrite;
@@ -521,8 +523,8 @@ namespace TaichiHome.Controls
 
         /// <summary>
         /// Stop and then Start restarts the 500 ms interval, so a burst of writes leads to a single
-        /// refresh. _DelayInstantON_OnChange is created only when InstantOn is installed; otherwise
-        /// it is null here.
+        /// refresh. _DelayInstantON_OnChange is created only when InstantOn is installed, and the
+        /// watcher is registered only then.
         /// </summary>
         private void OnChanged(object source, FileSystemEventArgs e)
         {
@@ -536,6 +538,7 @@ namespace TaichiHome.Controls
         {
             string file_name = this._applicationDataFolderPath + @"\ASUS\P4G\P4GUI.INI";
             if (!System.IO.File.Exists(file_name)) return;
+            UnRegisterFileSystemWatcher_P4G();
             watcher_p4g = new FileSystemWatcher();
             watcher_p4g.Path = this._applicationDataFolderPath + @"\ASUS\P4G";
             watcher_p4g.NotifyFilter = NotifyFilters.LastWrite;

@@ -65,7 +65,7 @@ namespace TaichiHome.Controls
             this.PMSMessage.FontSize = 18 * StaticTools.PercentWidth;
 
             this.switchTransparentBTN.Height = 56 * StaticTools.PercentHeight;
-            this.stackPanelOfSwitchButton.Margin = new Thickness(0, 0, 25 * StaticTools.PercentHeight, 30 * StaticTools.PercentWidth);
+            this.stackPanelOfSwitchButton.Margin = new Thickness(0, 0, 25 * StaticTools.PercentWidth, 30 * StaticTools.PercentHeight);
 
             this.ItemTitle.Margin = new Thickness(42.85 * StaticTools.PercentWidth, 0, 0, 42.85 * StaticTools.PercentHeight);
             // The knob's position depends on widths that may have just changed, so it is placed

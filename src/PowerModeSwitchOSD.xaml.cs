@@ -16,6 +16,12 @@ namespace TaichiHome.Controls
             this.SourceInitialized += PowerModeSwitchOSD_SourceInitialized;
             //When the main window closes, this window closes too.
             StaticTools.RootWindow.RootWindowsCloseEvent += RootWindow_RootWindowsCloseEvent;
+            this.Closed += PowerModeSwitchOSD_Closed;
+        }
+
+        private void PowerModeSwitchOSD_Closed(object sender, EventArgs e)
+        {
+            StaticTools.RootWindow.RootWindowsCloseEvent -= RootWindow_RootWindowsCloseEvent;
         }
 
         private void RootWindow_RootWindowsCloseEvent()

@@ -26,14 +26,15 @@ namespace TaichiHome.Controls {
 			int componentIndex = 0, index = 0, columnIndex = 0;
 			double scrollHeight = scrollViewerControl.Height;
 			double leftControl = horizationLength + ((App)App.Current).HGap;
-			double lastControlHeight = 0, firstTop = 0, topRepos = 0;
+			double lastControlHeight = 0, firstTop = 0, topRepos = 0, columnWidth = 0;
 
 			for(componentIndex = 0; componentIndex < mainWrapPanel.Children.Count; componentIndex++) {
 				userControlTemp = mainWrapPanel.Children[componentIndex] as UserControl;
-				// A tile joins the current column only if it fits within the scroll height;
-				// otherwise the column is closed.
-				if(verticalLength + userControlTemp.Height + lastControlHeight < scrollHeight) {
+				// A tile joins the current column if it fits within the scroll height or the column
+				// is still empty; otherwise the column is closed.
+				if(index == 0 || verticalLength + userControlTemp.Height + lastControlHeight < scrollHeight) {
 					verticalLength += userControlTemp.Height;
+					columnWidth = System.Math.Max(columnWidth, userControlTemp.Width);
 					if(index > 0) {
 						verticalLength += ((App)App.Current).VGap;
 					}
@@ -76,11 +77,12 @@ namespace TaichiHome.Controls {
 					}
 
 					verticalLength = 0;
-					horizationLength += userControlTemp.Width + ((App)App.Current).HGap;
+					horizationLength += columnWidth + ((App)App.Current).HGap;
 					leftControl = horizationLength + ((App)App.Current).HGap;
 					index = 0;
 					columnIndex++;
 					firstTop = 0;
+					columnWidth = 0;
 				}
 			}
 
@@ -101,7 +103,7 @@ namespace TaichiHome.Controls {
 
 			// The canvas runs to the right edge of the last column plus a gap; its width sets how
 			// far the scroll viewer can scroll.
-			mainWrapPanel.Width = leftControl + userControlTemp.Width + ((App)App.Current).HGap;
+			mainWrapPanel.Width = leftControl + columnWidth + ((App)App.Current).HGap;
 
 			// Resets the running lengths so the next call starts from the left edge.
 			verticalLength = 0;
