@@ -173,8 +173,7 @@ namespace TaichiHome.Controls
                         ATKMethods.ATKHelper.PowerModeSwitchControl(ATKMethods.PowerModeSwitch_CMD.PMS_CMD_NB_MODE);
                         this.PowerModeSwitchStatusCTRL.PowerModeSwitchOn = false;
 
-                        string modeName = "NotebookMode";
-                        PMNMode.Text = (string)TryFindResource(modeName);
+                        PMNMode.Text = (string)TryFindResource("NotebookMode");
                         imgWarning.Visibility = System.Windows.Visibility.Hidden;
                         PMSMessage.Text = string.Empty;
                         PowerModeSwitchStatusCTRL.EnableControl(false, App.DisabledOpacity);
@@ -186,37 +185,28 @@ namespace TaichiHome.Controls
                         switch (cmd)
                         {
                             case UpdateBatteryUpModeCommand.UBC_AUTO:
-                                if (cmd == UpdateBatteryUpModeCommand.UBC_AUTO)
-                                {
-                                    ATKMethods.ATKHelper.PowerModeSwitchControl(ATKMethods.PowerModeSwitch_CMD.PMS_CMD_NB_MODE);
-                                }
+                                ATKMethods.ATKHelper.PowerModeSwitchControl(ATKMethods.PowerModeSwitch_CMD.PMS_CMD_NB_MODE);
                                 this.PowerModeSwitchStatusCTRL.PowerModeSwitchOn = false;
-                                string modeName2 = "NotebookMode";
-                                PMNMode.Text = (string)TryFindResource(modeName2);
+                                PMNMode.Text = (string)TryFindResource("NotebookMode");
                                 imgWarning.Visibility = System.Windows.Visibility.Hidden;
-                                modeName2 = "NotebookModeMessage";
-                                PMSMessage.Text = (string)TryFindResource(modeName2);
+                                PMSMessage.Text = (string)TryFindResource("NotebookModeMessage");
                                 break;
 
 
                             case UpdateBatteryUpModeCommand.UBC_PAD:
                                 this.PowerModeSwitchStatusCTRL.PowerModeSwitchOn = true;
 
-                                string modeName30 = "TabletMode";
-                                PMNMode.Text = (string)TryFindResource(modeName30);
+                                PMNMode.Text = (string)TryFindResource("TabletMode");
                                 imgWarning.Visibility = System.Windows.Visibility.Visible;
-                                modeName30 = "TabletModeMessage";
-                                PMSMessage.Text = (string)TryFindResource(modeName30);
+                                PMSMessage.Text = (string)TryFindResource("TabletModeMessage");
                                 break;
 
                             case UpdateBatteryUpModeCommand.UBC_NB:
                                 this.PowerModeSwitchStatusCTRL.PowerModeSwitchOn = false;
 
-                                string modeName3 = "NotebookMode";
-                                PMNMode.Text = (string)TryFindResource(modeName3);
+                                PMNMode.Text = (string)TryFindResource("NotebookMode");
                                 imgWarning.Visibility = System.Windows.Visibility.Hidden;
-                                modeName3 = "NotebookModeMessage";
-                                PMSMessage.Text = (string)TryFindResource(modeName3);
+                                PMSMessage.Text = (string)TryFindResource("NotebookModeMessage");
                                 break;
                         }
                         onTBK.Opacity = offTBK.Opacity = PMNMode.Opacity = this.PMSMessage.Opacity = this.imgWarning.Opacity = App.EnabledOpacity;
@@ -236,8 +226,7 @@ namespace TaichiHome.Controls
                     // disables the switch.
                     this.PowerModeSwitchStatusCTRL.PowerModeSwitchOn = true;
 
-                    string modeName4 = "TabletMode";
-                    PMNMode.Text = (string)TryFindResource(modeName4);
+                    PMNMode.Text = (string)TryFindResource("TabletMode");
                     imgWarning.Visibility = System.Windows.Visibility.Hidden;
                     PMSMessage.Text = string.Empty;
                     PowerModeSwitchStatusCTRL.EnableControl(false, App.DisabledOpacity);
