@@ -116,7 +116,6 @@ namespace TaichiHome.Controls
             {
                 isP4GInstalled = IsP4GInstalled();
             }
-            string strStandByTime = "None";
             bool isPowerSavingScheme = false;
             if (isP4GInstalled)
             {
@@ -129,7 +128,7 @@ namespace TaichiHome.Controls
                 isPowerSavingScheme = GetPowerScheme();
             }
 
-            strStandByTime = GetStandByTime();
+            string strStandByTime = GetStandByTime();
 
             // This runs on every background pass; each call disposes the previous watcher before
             // it creates a new one.
@@ -148,10 +147,9 @@ namespace TaichiHome.Controls
             // reset.
             if (e.Error != null || e.Cancelled) return;
 
-            P4GBackgroundResult p4gResult = new P4GBackgroundResult();
             // The "as" cast gives null if DoWork ever returns something else, and the next line
             // would then throw.
-            p4gResult = e.Result as P4GBackgroundResult;
+            P4GBackgroundResult p4gResult = e.Result as P4GBackgroundResult;
             if (p4gResult.bIsP4GInstalled)
             {
                 mainGridRow1.Opacity = App.EnabledOpacity;
@@ -262,7 +260,7 @@ namespace TaichiHome.Controls
         /// </summary>
         private string GetStandByTime()
         {
-            string Str = string.Empty;
+            string strStandByTime = string.Empty;
             string strInstantOnPath = this._applicationDataFolderPath + @"\ASUS\InstantOn";
             if (System.IO.Directory.Exists(strInstantOnPath))
             {
@@ -313,7 +311,7 @@ namespace TaichiHome.Controls
                                     string[] strArrary = strLine.Split(new char[] { '=' });
                                     if (strArrary.Length >= 2)
                                     {
-                                        Str = strArrary[1];
+                                        strStandByTime = strArrary[1];
                                         break;
                                     }
                                 }
@@ -324,13 +322,13 @@ namespace TaichiHome.Controls
                     }
                     fs.Close();
                     sr.Close();
-                    DateTimeStrParser parser = new DateTimeStrParser(Str);
+                    DateTimeStrParser parser = new DateTimeStrParser(strStandByTime);
                     return parser.OutputStr;
                 }
             }
             // Reached only when the folder or file is missing; the result is then the empty
             // string, which is not passed through DateTimeStrParser.
-            return Str;
+            return strStandByTime;
         }
 
         /// <summary>
@@ -680,7 +678,7 @@ namespace TaichiHome.Controls
                     string strLine = sr.ReadLine();
                     bool IsSwitchModeBegin = false;
                     bool IsStandByBegin = false;
-                    string status = null, ans = null;
+                    string status = null, strStandByTime = null;
                     while (!string.IsNullOrEmpty(strLine))
                     {
                         if (string.IsNullOrEmpty(status))
@@ -712,7 +710,7 @@ namespace TaichiHome.Controls
                                     string[] strArrary = strLine.Split(new char[] { '=' });
                                     if (strArrary.Length >= 2)
                                     {
-                                        ans = strArrary[1];
+                                        strStandByTime = strArrary[1];
                                         break;
                                     }
                                 }
@@ -723,9 +721,9 @@ namespace TaichiHome.Controls
                     }
                     fs.Close();
                     sr.Close();
-                    // ans stays null when no matching line is found, and DateTimeStrParser
-                    // receives that null.
-                    DateTimeStrParser parser = new DateTimeStrParser(ans);
+                    // strStandByTime stays null when no matching line is found, and
+                    // DateTimeStrParser receives that null.
+                    DateTimeStrParser parser = new DateTimeStrParser(strStandByTime);
                     StandResultTBK.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => { StandResultTBK.Text = parser.OutputStr; }));
                     return;
                 }
