@@ -22,7 +22,7 @@ namespace TaichiHome.Controls {
 
 		public void ArrangeLocationOfAllControls() {
 			StaticTools.listPositionOfTiles.Clear();
-			UserControl userControlTemp = new UserControl();
+			UserControl userControlTemp;
 			int componentIndex = 0, index = 0, columnIndex = 0;
 			double scrollHeight = scrollViewerControl.Height;
 			double leftControl = horizationLength + ((App)App.Current).HGap;
@@ -112,11 +112,11 @@ namespace TaichiHome.Controls {
 
 		private void scrollViewerControl_ScrollChanged(object sender, ScrollChangedEventArgs e) {
 			// Gives 0 at the left end and 1 at the right end, so only two pages are ever reported.
-			int nNumberOfPageNumbers = scrollViewerControl.ScrollableWidth != 0
+			int nSelectedPageNumber = scrollViewerControl.ScrollableWidth != 0
 			    ? (int)System.Math.Round(scrollViewerControl.HorizontalOffset / scrollViewerControl.ScrollableWidth)
 			    : 0;
 
-			pageNumControl.SetSelectPageNumber(nNumberOfPageNumbers);
+			pageNumControl.SetSelectPageNumber(nSelectedPageNumber);
 		}
 
 		public void GotoPageNumber(int pageIndex) {
