@@ -55,8 +55,7 @@ namespace TaichiHome.Controls
         {
             // The device is stored only when capture succeeds, so release is never tried on a
             // device that was not captured.
-            bool returnValue = CaptureTouch(e.TouchDevice);
-            if (returnValue)
+            if (CaptureTouch(e.TouchDevice))
               currentDevice = e.TouchDevice;
         }
 
