@@ -200,7 +200,6 @@ namespace TaichiHome.Controls
             ulong totalFreeBytes;
             ulong sumFree = 0UL;
             ulong sumTotal = 0UL;
-            ulong sumTotalFree = 0UL;
 
             // Takes the root of the system directory, e.g. C:\Windows\system32 gives C:\.
             string systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
@@ -208,7 +207,6 @@ namespace TaichiHome.Controls
             {
                 sumFree += freeBytesAvailable;
                 sumTotal += totalBytes;
-                sumTotalFree += totalFreeBytes;
             }
 
             DiskStorageProgressBar.Maximum = sumTotal;
